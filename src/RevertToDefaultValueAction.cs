@@ -86,8 +86,8 @@ namespace RevertToDefaultValueAction
 				{
 					//Get Question Model from Properties.
 					//This is a general Question Object, not specific question type object.
-					Intelledox.QAWizard.Design.QuestionType.QuestionTypeEnum ap = question.QuestionModel.QuestionTypeID;
-					switch (ap)
+					Intelledox.QAWizard.Design.QuestionType.QuestionTypeEnum questionType = question.QuestionModel.QuestionTypeID;
+					switch (questionType)
 					{
 						case Intelledox.QAWizard.Design.QuestionType.QuestionTypeEnum.GroupLogic:
 							GroupLogicQuestion gq = (GroupLogicQuestion)question.QuestionModel;
