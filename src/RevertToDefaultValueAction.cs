@@ -131,9 +131,6 @@ namespace RevertToDefaultValueAction
 							}
 							break;
 					}
-
-					//Get Default Value for each question
-					string defaultval = question.QuestionModel.DefaultValue;
 				}
 
 				// When nothing matches, the stored state is not loaded or rewritten, and the
@@ -141,7 +138,6 @@ namespace RevertToDefaultValueAction
 				if(removeList.Count > 0)
 				{
 					Guid currentStateGuid = properties.Context.Wizard.Workflow.CurrentState.Id;
-					TaskListService taskListDb = new TaskListService();
 					// `Single` throws if no state or several states match the workflow's
 					// TaskListStateGuid; the catch then reports Failure and nothing is saved.
 					TaskListStateService taskListStateDb = new TaskListStateService();

@@ -171,10 +171,6 @@ namespace Intelledox.Controller
 
 namespace Intelledox.Data.Service
 {
-	public class TaskListService
-	{
-	}
-
 	public class TaskListStateService
 	{
 		private static readonly Dictionary<Guid, TaskListState> _states = new Dictionary<Guid, TaskListState>();
